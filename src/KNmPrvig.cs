@@ -92,12 +92,10 @@ namespace KNmPrvigBD
                 if (result == null) return DBNull.Value;
                 return result;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exc)
             {
-                InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null) return DBNull.Value;
-                return result;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(exc.GetType().FullName + Message);
             }
             catch (Exception exc)
             {
@@ -307,13 +305,14 @@ namespace KNmPrvigBD
         /// <summary>
         /// Each call replaces the channel with a new one built from these two values. The values
         /// are kept so InicializaServer can rebuild the same connection after a failure. The
-        /// previous channel is not closed here.
+        /// previous channel, often faulted by then, is aborted first.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = (new ServiceWrapper<IKNmPrvigWCF>(valueA, valueB)).Channel;
         }
 
@@ -560,18 +559,10 @@ namespace KNmPrvigBD
 
                 return retorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exc)
             {
-                InicializaServer();
-
-                object[] data_in = (object[])pDataIN;
-                object[] data_out;
-
-                int retorno = com.EjecutarSQL(data_in, out data_out, out pStError);
-
-                pDataOUT = data_out;
-
-                return retorno;
+                // The server may already have run the statement, so it is not sent again.
+                throw new COMException(exc.GetType().FullName + "  " + Message);
             }
 
             catch (Exception exc)

@@ -126,11 +126,6 @@ public class KNmPrvigTests : IDisposable
         int recsOut;
         object parameters = "", ownerData = null;
         Assert.Equal("Empleados", ((object[])server.AS_GetRecords("Empleados", -1, out recsOut, 0, "", ref parameters, ref ownerData))[0]);
-
-        Drop();
-        object dataOut;
-        string error;
-        Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
     }
 
     [Fact]
@@ -144,6 +139,20 @@ public class KNmPrvigTests : IDisposable
         Drop();
         object parameters = "", ownerData = null;
         Assert.Throws<COMException>(() => server.AS_Execute("Cargos", "delete", ref parameters, ref ownerData));
+
+        // Under Mono a drop shows as a timeout, after which the server may already have applied
+        // the call: updates and SQL are not sent again.
+        LogIn();
+        Drop();
+        int errorCount;
+        Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Cargos", "delta", 0, out errorCount, ref ownerData)).Message);
+        LogIn();
+        Drop();
+        object dataOut;
+        string error;
+        Assert.EndsWith("  " + Inactividad, Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update" }, out dataOut, out error)).Message);
+        Assert.DoesNotContain("AS_ApplyUpdates", log.ToString());
+        Assert.DoesNotContain("EjecutarSQL", log.ToString());
     }
 
     [Fact]
