@@ -140,8 +140,8 @@ public class KNmPrvigTests : IDisposable
         object parameters = "", ownerData = null;
         Assert.Throws<COMException>(() => server.AS_Execute("Cargos", "delete", ref parameters, ref ownerData));
 
-        // Under Mono a drop shows as a timeout, after which the server may already have applied
-        // the call: updates and SQL are not sent again.
+        // Under Mono a drop shows as a timeout. After a timeout the server may already have applied
+        // the call, so updates and SQL are not sent again.
         LogIn();
         Drop();
         int errorCount;
