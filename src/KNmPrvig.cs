@@ -10,7 +10,7 @@ namespace KNmPrvigBD
     [Guid("3A2553E8-C93D-4D82-85E8-98119FDE79FB")]
     public interface IKNmPrvig
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -45,8 +45,8 @@ namespace KNmPrvigBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// This text is shown to users when a call times out or the connection drops on paths that
@@ -61,7 +61,7 @@ namespace KNmPrvigBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // Only a result of 1 is treated as a failed login here. A communication failure or
             // timeout inside ProgramLogin returns 0, so it does not throw at this point.
@@ -307,13 +307,13 @@ namespace KNmPrvigBD
         /// are kept so InicializaServer can rebuild the same connection after a failure. The
         /// previous channel, often faulted by then, is aborted first.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
-            com = (new ServiceWrapper<IKNmPrvigWCF>(valueA, valueB)).Channel;
+            com = (new ServiceWrapper<IKNmPrvigWCF>(host, port)).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
