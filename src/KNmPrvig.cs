@@ -128,11 +128,11 @@ namespace KNmPrvigBD
 
             try
             {
-                object self = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lparams, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lparams, ref OwnerData);
                 // Params is reset to an empty string after every successful call. Whatever the
                 // service returns through lparams never reaches the COM caller.
                 Params = "";
-                return self;
+                return result;
             }
             catch (System.ServiceModel.FaultException exc)
             {
@@ -141,16 +141,16 @@ namespace KNmPrvigBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object self = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lparams, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lparams, ref OwnerData);
                 Params = "";
-                return self;
+                return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object self = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lparams, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lparams, ref OwnerData);
                 Params = "";
-                return self;
+                return result;
             }
             catch (Exception exc)
             {
