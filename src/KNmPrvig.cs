@@ -298,7 +298,7 @@ namespace KNmPrvigBD
             }
         }
 
-        public KNmPrvig() : base()
+        public KNmPrvig()
         {
         }
 
@@ -313,7 +313,7 @@ namespace KNmPrvigBD
             g_port = port;
 
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
-            com = (new ServiceWrapper<IKNmPrvigWCF>(host, port)).Channel;
+            com = new ServiceWrapper<IKNmPrvigWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -482,8 +482,7 @@ namespace KNmPrvigBD
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                int result = com.GenerarRMT(dataIn);
-                return result;
+                return com.GenerarRMT(dataIn);
             }
             catch (System.ServiceModel.FaultException exc)
             {
