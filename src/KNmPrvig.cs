@@ -116,7 +116,7 @@ namespace KNmPrvigBD
 
             // The service contract takes object[]. A single non-array value is wrapped in a
             // one-element array; for example, the string "" becomes new object[] { "" }.
-            if (Params is object[] && Params is DBNull == false)
+            if (Params is object[])
             {
                 lparams = (object[])Params;
             }
